@@ -7,7 +7,6 @@ using Solredex.CC.MainModel;
 using Solredex.CC.AppStaticHelper;
 using Solredex.CC.MainService;
 using Solredex.CC.ContactsManagerControl.ContactsServer;
-using Solredex.CC.Protocol;
 using Solredex.CC.Protocols;
 using Solredex.CC.DigitalHelper;
 using System.Windows.Controls;
@@ -345,7 +344,7 @@ namespace Solredex.CC.ContactsManagerControl
         public void FlickerAvatarStart()
         {
             this.IsAvatarFlicker = true;
-            m_storyboard_FlickerAvatar.Begin();
+            m_storyboard_FlickerAvatar.Begin(this, true);
         }
 
         /// <summary>
@@ -354,7 +353,7 @@ namespace Solredex.CC.ContactsManagerControl
         public void FlickerAvatarStop()
         {
             this.IsAvatarFlicker = false;
-            m_storyboard_FlickerAvatar.Stop();
+            m_storyboard_FlickerAvatar.Stop(this);
         }
 
         #endregion

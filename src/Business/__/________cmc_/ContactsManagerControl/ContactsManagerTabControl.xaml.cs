@@ -1,17 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Data.Sql;
-using System.Data.SqlClient;
-using Solredex.CC.DAO.System;
 using Solredex.CC.MainModel;
-using Solredex.CC.CommonHelper;
 using Solredex.CC;
 using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
 using Solredex.CC.CarteHelper;
 using Solredex.CC.MainModel.Search;
-using Solredex.CC.MyDialog;
 using Solredex.CC.DigitalHelper;
 
 namespace Solredex.CC.ContactsManagerControl
@@ -61,7 +56,7 @@ namespace Solredex.CC.ContactsManagerControl
                                 UserInfoControl fc_UserInfoControl = fc.UserInfoControl as UserInfoControl;
                                 if (DigitalConvert.ToString(fc_UserInfoControl.txt_USER_IDENTITY.Tag, "") == user_Identity)
                                 {
-                                    fc_UserInfoControl.m_storyboard_BorderBrush.Begin();
+                                    fc_UserInfoControl.m_storyboard_BorderBrush.Begin(fc_UserInfoControl);
                                     group_tvi.IsExpanded = true;
                                     group_tvi.Focus();
                                     bl = true;
