@@ -280,6 +280,8 @@ namespace Solredex.CC.ContactsManagerControl
                             GroupName = m_txtboxEdit.Text.Trim()
                         });
                     }
+                    else
+                        throw new InvalidOperationException("服务器未能新增该组。");
                 }
                 else//更新
                 {
@@ -306,13 +308,26 @@ namespace Solredex.CC.ContactsManagerControl
                         AppStaticData.CurrentUserGroupList
                             .Find(m => m.GroupID == groupID).GroupName = m_txtboxEdit.Text.Trim();
                     }
+                    else
+                        throw new InvalidOperationException("服务器未能修改组名称。");
                 }
 
                 m_CurrExpander = null;
                 m_txtboxEdit = null;
             }
-            catch (Exception)
-            { 
+            catch (Exception ex)
+            {
+                //保存失败：撤销编辑，恢复原来的组
+                TreeView_Expander.Items.Remove(m_CurrExpander);
+                if (m_OperTreeViewItem != null)
+                    m_OperTreeViewItem.Visibility = System.Windows.Visibility.Visible;
+                m_CurrExpander = null;
+                m_txtboxEdit = null;
+
+                WarningWindow warningWindow = new WarningWindow();
+                warningWindow.SetWarningText("保存组失败：" + ex.Message);
+                warningWindow.Owner = Application.Current.MainWindow;
+                warningWindow.ShowDialog();
             }
         }
 
@@ -366,6 +381,8 @@ namespace Solredex.CC.ContactsManagerControl
 
                         AppStaticData.TreeViewItemList.Remove(AppStaticData.TreeViewItemList.Find(m => (int?)m.Tag == groupID));
                     }
+                    else
+                        throw new InvalidOperationException("服务器未能删除该组。");
 
                 }
                 else
@@ -376,8 +393,12 @@ namespace Solredex.CC.ContactsManagerControl
                     warningWindow.ShowDialog();
                 }
             }
-            catch (Exception)
-            {             
+            catch (Exception ex)
+            {
+                WarningWindow warningWindow = new WarningWindow();
+                warningWindow.SetWarningText("删除组失败：" + ex.Message);
+                warningWindow.Owner = Application.Current.MainWindow;
+                warningWindow.ShowDialog();
             }
         }
 
