@@ -39,8 +39,8 @@ namespace Solredex.CC.ContactsManagerControl
             this.m_storyboard_BorderBrush = this.Resources["storyboard_BorderBrush"] as System.Windows.Media.Animation.Storyboard;
 
             //控件事件
-            this.border_Avatar.MouseEnter += new System.Windows.Input.MouseEventHandler(border_UserImg_MouseEnter);
-            this.border_Avatar.MouseLeave += new System.Windows.Input.MouseEventHandler(border_UserImg_MouseLeave);
+            this.border_Avatar.MouseEnter += new System.Windows.Input.MouseEventHandler(border_Avatar_MouseEnter);
+            this.border_Avatar.MouseLeave += new System.Windows.Input.MouseEventHandler(border_Avatar_MouseLeave);
 
             //自己消息
             this.MouseRightButtonUp += new System.Windows.Input.MouseButtonEventHandler(UserInfoControl_MouseRightButtonUp);
@@ -62,22 +62,22 @@ namespace Solredex.CC.ContactsManagerControl
         }
 
         #region 头像MouseEnter事件
-        private void border_UserImg_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        private void border_Avatar_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
             var cardWindow = (Application.Current.Properties["CardLayerWindow"] as CardLayerWindow);
             cardWindow.ShowDelay();
             cardWindow.SetUserInfo(this.txt_USER_IDENTITY.Tag);
 
             var locationBorder = this.border_Avatar.TranslatePoint(new System.Windows.Point(0, 0), this);
-            var locationBorder2 = this.PointToScreen(locationBorder);
-            cardWindow.Top = locationBorder2.Y - 70;
+            var locationScreen = this.PointToScreen(locationBorder);
+            cardWindow.Top = locationScreen.Y - 70;
             cardWindow.Left = 
                 Application.Current.MainWindow.Left - cardWindow.ActualWidth -1;
         }
         #endregion
 
         #region 头像MouseLeave事件
-        private void border_UserImg_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        private void border_Avatar_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
             var cardWindow = (Application.Current.Properties["CardLayerWindow"] as CardLayerWindow);
             cardWindow.HideDelay();
@@ -107,18 +107,18 @@ namespace Solredex.CC.ContactsManagerControl
         {
             var menuItem = sender as MenuItem;
             var newGroupID = menuItem.Tag as int?;
-            var UserID = DigitalConvert.ToInt(txt_UserName.Tag,0);
+            var userID = DigitalConvert.ToInt(txt_UserName.Tag,0);
 
-            var s = new SearchUserService();
-            if (s.MoveUserToOtherGroup(AppStaticData.CurrentUserInfo.ID, UserID, newGroupID))
+            var searchUserService = new SearchUserService();
+            if (searchUserService.MoveUserToOtherGroup(AppStaticData.CurrentUserInfo.ID, userID, newGroupID))
             {
                 var dal = new UserInfoDAL(Application.Current.Properties["DataBasePath"] + "\\info.db");
-                var carteModel = dal.GetModel(UserID);
+                var carteModel = dal.GetModel(userID);
                 var userModel = P2PHelper.RetrieveObject(carteModel.Carte) as UserInfoModel;
                 userModel.GroupID = newGroupID;
                 dal.Update(new CarteInfoModel { CarteID = userModel.ID, Carte = P2PHelper.GetBinaryFormatData(userModel) });
 
-                var carteInfo = Solredex.CC.CarteHelper.CarteOperatingHelper.SearchCarte(UserID);
+                var carteInfo = Solredex.CC.CarteHelper.CarteOperatingHelper.SearchCarte(userID);
 
                 var oldGroup = AppStaticData.CurrentCarteList.First(m => m.Key == this.m_GroupID);
                 oldGroup.Value.Remove(carteInfo);
@@ -151,8 +151,8 @@ namespace Solredex.CC.ContactsManagerControl
             (Application.Current.Properties["CardLayerWindow"] as CardLayerWindow).HideDelay();
 
             //打开聊天窗口
-            var Uuser_Identity = (this.Tag as UserInfoModel).USER_IDENTITY;
-            var friedCarte = Solredex.CC.CarteHelper.CarteOperatingHelper.SearchCarte(Uuser_Identity);
+            var user_Identity = (this.Tag as UserInfoModel).USER_IDENTITY;
+            var friedCarte = Solredex.CC.CarteHelper.CarteOperatingHelper.SearchCarte(user_Identity);
             if (friedCarte.ChatWindow == null)
             {
                 var chatWindow = new Solredex.CC.ChatWindow.ChatToolWindow();
@@ -163,12 +163,12 @@ namespace Solredex.CC.ContactsManagerControl
                 if (IsAvatarFlicker)
                 {
                     FlickerAvatarStop();
-                    var list = AppStaticData.UnreadMessageList.FindAll(m => m.Key == Uuser_Identity);
+                    var list = AppStaticData.UnreadMessageList.FindAll(m => m.Key == user_Identity);
                     foreach (var item in list)
                     {
                         chatWindow.ShowMessage = item.Value;
                     }
-                    AppStaticData.UnreadMessageList.RemoveAll(m => m.Key == Uuser_Identity);
+                    AppStaticData.UnreadMessageList.RemoveAll(m => m.Key == user_Identity);
                     if (AppStaticData.UnreadMessageList.Count == 0)
                     {
                         AppStaticData.NotifyIconFlicker_Timer.Stop();
@@ -187,10 +187,10 @@ namespace Solredex.CC.ContactsManagerControl
 
         private void menuItem_DetailedCard_Click(object sender, RoutedEventArgs e)
         {
-            var arr = Application.Current.Properties["LeftMenuFunction"] as List<Button>;
-            arr[1].Tag = this.txt_UserName.Tag;
-            var newEventArgs = new System.Windows.RoutedEventArgs(System.Windows.Controls.Button.ClickEvent, arr[1]);
-            arr[1].RaiseEvent(newEventArgs);
+            var leftMenuFunction = Application.Current.Properties["LeftMenuFunction"] as List<Button>;
+            leftMenuFunction[1].Tag = this.txt_UserName.Tag;
+            var newEventArgs = new System.Windows.RoutedEventArgs(System.Windows.Controls.Button.ClickEvent, leftMenuFunction[1]);
+            leftMenuFunction[1].RaiseEvent(newEventArgs);
         }
 
         private void menuItem_Add_Click(object sender, RoutedEventArgs e)
@@ -198,16 +198,16 @@ namespace Solredex.CC.ContactsManagerControl
             var userID = DigitalConvert.ToInt(txt_UserName.Tag, 0);
             if (userID > 0)
             {
-                var s = new SearchUserService();
-                var resultNum = s.AddFriendCard(AppStaticData.CurrentUserInfo.ID, userID);
+                var searchUserService = new SearchUserService();
+                var resultNum = searchUserService.AddFriendCard(AppStaticData.CurrentUserInfo.ID, userID);
                 if (resultNum > 0)
                 {
-                    localDelere(userID);
+                    localDelete(userID);
 
                     //库中操作
                     var dal = new UserInfoDAL(Application.Current.Properties["DataBasePath"] + "\\info.db");
 
-                    var newUser = s.SearchUserByID(userID);
+                    var newUser = searchUserService.SearchUserByID(userID);
                     var userModel = (UserInfoModel)Generic.copyObject2Vo(newUser, new UserInfoModel());
                     if (userModel != null)
                     {
@@ -221,7 +221,7 @@ namespace Solredex.CC.ContactsManagerControl
                         else
                             brush = carteCurrent.Resources["app_Avatar_ManBrush"] as ImageBrush;
 
-                        if (userModel.Login_state == 1)
+                        if (userModel.Login_state == ActiveStatus.OnLine)
                         {
                             carteCurrent.SetAvatar(brush);
                         }
@@ -252,8 +252,8 @@ namespace Solredex.CC.ContactsManagerControl
                                 UserInfoControl = carteCurrent
                             });
 
-                        var oldGroup=AppStaticData.CurrentCarteList.First(m => m.Key == carteCurrent.m_GroupID);
-                        var carteList = LinqSequence.LinqDescending(oldGroup.Value);
+                        var friendGroup=AppStaticData.CurrentCarteList.First(m => m.Key == carteCurrent.m_GroupID);
+                        var carteList = LinqSequence.LinqDescending(friendGroup.Value);
                         (AppStaticData.m_ContactsManagerTabControl as ContactsManagerTabControl).SetTreeViewItem(carteCurrent.m_GroupID, carteList);
                         Refresh(carteCurrent.m_GroupID);
                     }
@@ -263,29 +263,29 @@ namespace Solredex.CC.ContactsManagerControl
 
         private void menuItem_Delete_Click(object sender, RoutedEventArgs e)
         {
-            var cw = new Solredex.CC.PromptAppWindow.ConfirmWindow();
-            cw.Owner = System.Windows.Application.Current.MainWindow;
-            cw.SetWarningText(string.Format("确定要删“{0}({1})”？", this.txt_UserName.Text, this.txt_USER_IDENTITY.Tag));
-            if (cw.ShowDialog() == true)
+            var confirmWindow = new Solredex.CC.PromptAppWindow.ConfirmWindow();
+            confirmWindow.Owner = System.Windows.Application.Current.MainWindow;
+            confirmWindow.SetWarningText(string.Format("确定要删“{0}({1})”？", this.txt_UserName.Text, this.txt_USER_IDENTITY.Tag));
+            if (confirmWindow.ShowDialog() == true)
             {
                 var userID = DigitalConvert.ToInt(txt_UserName.Tag, 0);
                 if (m_GroupID < 0)
                 {
-                    localDelere(userID);
+                    localDelete(userID);
                 }
                 else
                 {
-                    var s = new SearchUserService();
-                    int resultNum = s.DeleteFriendCard(AppStaticData.CurrentUserInfo.ID, userID);
+                    var searchUserService = new SearchUserService();
+                    int resultNum = searchUserService.DeleteFriendCard(AppStaticData.CurrentUserInfo.ID, userID);
                     if (resultNum > 0)
                     {
-                        localDelere(userID);
+                        localDelete(userID);
                     }
                 }
             }
         }
 
-        private void localDelere(int userID)
+        private void localDelete(int userID)
         {
             var currentGroup = AppStaticData.CurrentCarteList.First(m => m.Key == this.m_GroupID);
             //UI
@@ -316,13 +316,13 @@ namespace Solredex.CC.ContactsManagerControl
             var collection = AppStaticData.CurrentCarteList.First(m => m.Key == group).Value;
             var carteList = LinqSequence.LinqDescending(collection);
             (AppStaticData.m_ContactsManagerTabControl as ContactsManagerTabControl).SetTreeViewItem(group, carteList);
-            foreach (var tabItems in AppStaticData.TreeViewItemList)
+            foreach (var treeViewItem in AppStaticData.TreeViewItemList)
             {
-                if ((int?)tabItems.Tag == group)
+                if ((int?)treeViewItem.Tag == group)
                 {
                     var onLine = collection.Count(m => m.Login_state == ActiveStatus.OnLine);
                     string name = AppStaticData.CurrentUserGroupList.Find(m => m.GroupID == group).GroupName;
-                    tabItems.Header = string.Format("{0} [{1}/{2}]", name,
+                    treeViewItem.Header = string.Format("{0} [{1}/{2}]", name,
                         onLine, collection.Count);
                     break;
                 }
@@ -364,9 +364,8 @@ namespace Solredex.CC.ContactsManagerControl
         /// </summary>
         private void OnLine()
         {
-            bool flag = (this.DataContext as UserInfoModel).SEX;
-            ImageBrush brush; ;
-            if (flag)
+            ImageBrush brush;
+            if ((this.DataContext as UserInfoModel).SEX)
             {//女  
                 brush = this.Resources["app_Avatar_WomenBrush"] as ImageBrush;
             }
