@@ -87,7 +87,7 @@ namespace Solredex.CC.ContactsManagerControl
                             {
                                 Header = string.Format("{0} [{1}/{2}]", group.GroupName, count, infoList.Count),
                                 Tag = group.GroupID,
-                                Style = Resources["TreeViewItem_Syle"] as Style,
+                                Style = Resources["TreeViewItem_Style"] as Style,
                                 ContextMenu = menu_GroupMenu
                             };
 
@@ -206,10 +206,10 @@ namespace Solredex.CC.ContactsManagerControl
         private void txtboxEdit_LostFocus(object sender, RoutedEventArgs e)
         {
             if (m_CurrExpander != null)
-                CreatGroup();
+                SaveGroup();
         }
 
-        private bool IsNumberic(string oText)
+        private bool IsNumeric(string oText)
         {
             try
             {
@@ -225,14 +225,14 @@ namespace Solredex.CC.ContactsManagerControl
         private void TreeView_Expander_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (m_CurrExpander != null)
-                CreatGroup();   
+                SaveGroup();   
         }
 
-        private void CreatGroup()
+        private void SaveGroup()
         {
             try
             {
-                if (IsNumberic(m_txtboxEdit.Text.Trim()))
+                if (IsNumeric(m_txtboxEdit.Text.Trim()))
                 {
                     PromptWindow promptWindow = new PromptWindow();
                     promptWindow.SetPromptText("组名称不能全是数字！");
@@ -252,19 +252,19 @@ namespace Solredex.CC.ContactsManagerControl
 
                     if (groupID > 0)
                     {
-                        TreeViewItem newDroup = new TreeViewItem
+                        TreeViewItem newGroup = new TreeViewItem
                         {
                             Header = m_txtboxEdit.Text.Trim(),
                             Tag = groupID,
-                            Style = Resources["TreeViewItem_Syle"] as Style,
+                            Style = Resources["TreeViewItem_Style"] as Style,
                             ContextMenu = menu_GroupMenu
                         };
 
-                        newDroup.PreviewMouseRightButtonUp += RelationshipPanelControl_MouseRightButtonUp;
-                        newDroup.Expanded += treeViewItem_Expanded;
-                        newDroup.Collapsed += treeViewItem_Collapsed;
+                        newGroup.PreviewMouseRightButtonUp += RelationshipPanelControl_MouseRightButtonUp;
+                        newGroup.Expanded += treeViewItem_Expanded;
+                        newGroup.Collapsed += treeViewItem_Collapsed;
 
-                        TreeView_Expander.Items.Insert(TreeView_Expander.Items.Count - 2, newDroup);
+                        TreeView_Expander.Items.Insert(TreeView_Expander.Items.Count - 2, newGroup);
                         TreeView_Expander.Items.Remove(m_CurrExpander);
 
                         //保存在内存中
@@ -272,11 +272,11 @@ namespace Solredex.CC.ContactsManagerControl
                             new KeyValuePair<int?, ObservableCollection<FriedCarte>>(
                                 groupID, new ObservableCollection<FriedCarte>()));
 
-                        AppStaticData.TreeViewItemList.Add(newDroup);
+                        AppStaticData.TreeViewItemList.Add(newGroup);
 
                         AppStaticData.CurrentUserGroupList.Add(new CarteGroup
                         {
-                            GroupID = (int?)DigitalConvert.ToInt(groupID, 0),
+                            GroupID = groupID,
                             GroupName = m_txtboxEdit.Text.Trim()
                         });
                     }
@@ -286,7 +286,7 @@ namespace Solredex.CC.ContactsManagerControl
                 else//更新
                 {
                     int groupID = DigitalConvert.ToInt(m_OperTreeViewItem.Tag, 0);
-                    if (searchUserService.ChangeUserGroupName(DigitalConvert.ToInt(m_OperTreeViewItem.Tag, 0), m_txtboxEdit.Text.Trim()))
+                    if (searchUserService.ChangeUserGroupName(groupID, m_txtboxEdit.Text.Trim()))
                     {
                         int count = AppStaticData.CurrentCarteList
                             .First(m => m.Key == groupID).Value.Count(m => m.Login_state == Protocols.ActiveStatus.OnLine);
