@@ -41,7 +41,7 @@ namespace Solredex.CC.ContactsManagerControl
         public bool AutoCitiesSelectCarte(string user_Identity)
         {
             FriedCarte carte = CarteOperatingHelper.SearchCarte(user_Identity);
-            bool bl = false;
+            bool found = false;
             try
             {
                 foreach (UIElement tvi in m_relationshipPanelControl.TreeView_Expander.Items)
@@ -59,7 +59,7 @@ namespace Solredex.CC.ContactsManagerControl
                                     fc_UserInfoControl.m_storyboard_BorderBrush.Begin(fc_UserInfoControl);
                                     group_tvi.IsExpanded = true;
                                     group_tvi.Focus();
-                                    bl = true;
+                                    found = true;
                                     break;
                                 }
                             }
@@ -71,7 +71,7 @@ namespace Solredex.CC.ContactsManagerControl
             {
 
             }
-            return bl;
+            return found;
         }
 
         /// <summary>
